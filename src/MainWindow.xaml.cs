@@ -630,6 +630,10 @@ namespace ExportPreV11Project
                     if(fOldVersion > 35.5 && fOldVersion < 37.0)
                     {
                         sErr = UpdateIDNameMapsForPlantData(sPw, sConfigMDBPathName);
+                        if (sErr.Length > 0)
+                        {
+                            goto DoneWithSub;
+                        }
                     }
                 }
 
@@ -1026,6 +1030,10 @@ namespace ExportPreV11Project
                         dicIDNames.Add(sID, sName);
                     }
                     sErr = SaveOldIDNameMaps2File(sOldTxtFileName, dicIDNames);
+                    if (sErr != "")
+                    {
+                        goto DoneWithSub;
+                    }
                 }              
             }
             catch (Exception ex)
@@ -1384,7 +1392,7 @@ namespace ExportPreV11Project
                                 {
                                     for (int idx = 0; idx < arrFld.Length; idx++)
                                     {
-                                        if (arrFld[idx].Equals("TestValue", StringComparison.InvariantCultureIgnoreCase) || arrFld[idx].Equals("ManualInputValue", StringComparison.InvariantCultureIgnoreCase))
+                                        if ("TestValue".Equals(arrFld[idx], StringComparison.InvariantCultureIgnoreCase) || "ManualInputValue".Equals(arrFld[idx], StringComparison.InvariantCultureIgnoreCase))
                                         {
                                             arrDType[idx] = ("Text");
                                         }
@@ -1565,9 +1573,9 @@ namespace ExportPreV11Project
                 {
                     if (arrDType[idx] != null && arrFld[idx] != null)
                     {
-                        // Column numbers follow the original array position, not a running count.
-                        // For fields {A, null, C}, this writes Col1=A and Col3=C.
-                        lstCommands.Add("Col" + (idx + 1).ToString() + "=" + arrFld[idx] + " " + arrDType[idx]);
+                        // Column numbers count the fields written, as the text file's columns do.
+                        // For fields {A, null, C}, this writes Col1=A and Col2=C.
+                        lstCommands.Add("Col" + (iFlds + 1).ToString() + "=" + arrFld[idx] + " " + arrDType[idx]);
                         // Field names are bracketed so names with spaces or reserved words are
                         // still valid in the SELECT built below. arrFld is passed by ref, so the
                         // caller also sees the bracketed names.
