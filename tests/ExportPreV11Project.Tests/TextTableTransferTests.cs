@@ -24,8 +24,9 @@ namespace ExportPreV11Project.Tests
                 new[] { "UID", "Name" }, new string[0], new string[0], new string[0], new string[0], out arrCommand);
             Assert.Equal("", sErr);
 
-            Assert.Contains("INSERT INTO textTags ([TID], [TagName], [Formula]) SELECT [TID], [TagName], [Formula] FROM Tags", arrCommand);
-            Assert.True(arrCommand.ToList().IndexOf("DELETE FROM textTags") < arrCommand.ToList().IndexOf("INSERT INTO textTags ([TID], [TagName], [Formula]) SELECT [TID], [TagName], [Formula] FROM Tags"));
+            int iInsert = arrCommand.ToList().IndexOf("INSERT INTO textTags ([TID], [TagName], [Formula]) SELECT [TID], [TagName], [Formula] FROM Tags");
+            Assert.True(iInsert > 0);
+            Assert.Equal("DELETE FROM textTags", arrCommand[iInsert - 1]);
             // A table with no array takes the schema's fields: the key, but not its foreign key or picture.
             Assert.Contains("INSERT INTO textImageDisplay ([ImageID]) SELECT [ImageID] FROM ImageDisplay", arrCommand);
             // An empty array is a table that the old database lacks, and a plant-data table belongs to the other call.
