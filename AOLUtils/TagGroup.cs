@@ -7,17 +7,17 @@ namespace AOLUtils
     public class TagGroup
     {
         // The same as ConvertFormula, with AOLGUIUtils's lookups.
-        public string ConvertFormu(string sDirection, string sFormula, out string sNewFormula, bool bKeepUnknownReferences)
+        public string ConvertFormu(string sDirection, string sFormula, out string sNewFormula, bool bIsForImport)
         {
-            return ConvertFormula(sDirection, sFormula, AOLGUIUtils.GetTagNameFromTID, AOLGUIUtils.GetTIDFromTagName, out sNewFormula, bKeepUnknownReferences);
+            return ConvertFormula(sDirection, sFormula, AOLGUIUtils.GetTagNameFromTID, AOLGUIUtils.GetTIDFromTagName, out sNewFormula, bIsForImport);
         }
 
         // A formula refers to a tag in square brackets: [12] by its TID, [FI101.PV] by its name.
         // "I2S" turns each TID into the tag name, "S2I" turns each name back; text outside the
-        // brackets stays as it is. A reference that the lookup doesn't know is an error, unless
-        // bKeepUnknownReferences leaves it as it was.
+        // brackets stays as it is. A reference that the lookup doesn't know is an error. bIsForImport
+        // carries nothing in this program.
         public static string ConvertFormula(string sDirection, string sFormula, GetTagNameFromTIDDelegate xGetTagNameFromTID, GetTIDFromTagNameDelegate xGetTIDFromTagName,
-            out string sNewFormula, bool bKeepUnknownReferences)
+            out string sNewFormula, bool bIsForImport)
         {
             string sErr = "";
             StringBuilder sbNew = new StringBuilder();
@@ -48,12 +48,7 @@ namespace AOLUtils
                     }
                     if (sErr.Length > 0)
                     {
-                        if (!bKeepUnknownReferences)
-                        {
-                            goto DoneWithSub;
-                        }
-                        sErr = "";
-                        sNewRef = sRef;
+                        goto DoneWithSub;
                     }
                     sbNew.Append(sFormula, iPos, iOpen - iPos).Append('[').Append(sNewRef).Append(']');
                     iPos = iClose + 1;
