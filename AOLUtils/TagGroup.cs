@@ -6,8 +6,8 @@ namespace AOLUtils
 {
     public class TagGroup
     {
-        // The same as ConvertFormula, with AOLGUIUtils's lookups.
-        public string ConvertFormu(string sDirection, string sFormula, out string sNewFormula, bool bIsForImport)
+        // The same as the static ConvertFormula, with AOLGUIUtils's lookups.
+        public string ConvertFormula(string sDirection, string sFormula, out string sNewFormula, bool bIsForImport)
         {
             return ConvertFormula(sDirection, sFormula, AOLGUIUtils.GetTagNameFromTID, AOLGUIUtils.GetTIDFromTagName, out sNewFormula, bIsForImport);
         }

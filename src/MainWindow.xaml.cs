@@ -1151,7 +1151,7 @@ namespace ExportPreV11Project
                             // application converts the formula. Otherwise the static converter
                             // uses the two lookup delegates passed in. Both paths use the "I2S"
                             // direction, turning tag IDs into names.
-                            sErr = xTagGroup.ConvertFormu("I2S", sFormula, out sNewFormula, false);
+                            sErr = xTagGroup.ConvertFormula("I2S", sFormula, out sNewFormula, false);
                             if (sErr.Length > 0)
                             {
                                 goto DoneWithSub;
