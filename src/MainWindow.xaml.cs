@@ -1901,7 +1901,7 @@ namespace ExportPreV11Project
         public static string UpdateTextTableCommand(string TableName, string FieldName, string LinkField, string FTableName, string FIDField, string FNameField)
         {
             string sErr = "";
-            string sTableName = "", sTextTableName = "";
+            string sTextTableName = "";
             string sTableTextTableField = "", sTextTableTextTableField = "";
             string sFTableFIDField = "", sFTableFNameField = "";
             string sLinkField = "";
@@ -1909,9 +1909,8 @@ namespace ExportPreV11Project
 
             try
             {
-                sTableName = TableName;
-                sTextTableName = "text" + sTableName;
-                sTableTextTableField = sTableName + "." + FieldName;
+                sTextTableName = "text" + TableName;
+                sTableTextTableField = TableName + "." + FieldName;
                 sTextTableTextTableField = sTextTableName + "." + FieldName;
                 sFTableFIDField = FTableName + "." + FIDField;
                 sFTableFNameField = FTableName + "." + FNameField;
@@ -1921,7 +1920,7 @@ namespace ExportPreV11Project
                 // Models.MID = textModels.MID SET textModels.WatchDog = Tags.TagName". The ID
                 // stored in the source table is replaced by the referenced name in the text table.
                 // Rows whose ID matches nothing are left unchanged, because the joins are inner.
-                sSQLCommand = "Update " + sTextTableName + " INNER JOIN (" + sTableName + " INNER JOIN " + FTableName + " ON " + sTableTextTableField + " = " + sFTableFIDField + ") ON " + sTableName + sLinkField + " = " + sTextTableName + sLinkField + " SET " + sTextTableTextTableField + " = " + sFTableFNameField;
+                sSQLCommand = "Update " + sTextTableName + " INNER JOIN (" + TableName + " INNER JOIN " + FTableName + " ON " + sTableTextTableField + " = " + sFTableFIDField + ") ON " + TableName + sLinkField + " = " + sTextTableName + sLinkField + " SET " + sTextTableTextTableField + " = " + sFTableFNameField;
             }
             catch (Exception ex)
             {
@@ -1942,7 +1941,6 @@ namespace ExportPreV11Project
         public static string CmdSelfJoinI2S(string sTableName, string sFieldName, string sIDField, string sNameField)
         {
             string sErr = "";
-            string sTable = "";
             string sTableCopy = "";
             string sTextTableName = "";
             string sTableField, sTxtTableField;
@@ -1952,14 +1950,13 @@ namespace ExportPreV11Project
 
             try
             {
-                sTable = sTableName;
                 // The table is joined to itself under the alias "The<Table>" so the referenced row
                 // can be told apart from the referring row.
-                sTableCopy = "The" + sTable;
-                sTextTableName = "text" + sTable;
-                sTableField = sTable + "." + sFieldName;
+                sTableCopy = "The" + sTableName;
+                sTextTableName = "text" + sTableName;
+                sTableField = sTableName + "." + sFieldName;
                 sTxtTableField = sTextTableName + "." + sFieldName;
-                sTableIDField = sTable + "." + sIDField;
+                sTableIDField = sTableName + "." + sIDField;
                 sCopyTableIDField = sTableCopy + "." + sIDField;
                 sTxtTableIDField = sTextTableName + "." + sIDField;
                 sCopyTableNameNameField = sTableCopy + "." + sNameField;
@@ -1967,7 +1964,7 @@ namespace ExportPreV11Project
                 // Example: ("Tags", "InitTag", "TID", "TagName") gives "Update textTags INNER JOIN
                 // (Tags INNER JOIN Tags TheTags ON Tags.InitTag = TheTags.TID) ON textTags.TID =
                 // Tags.TID SET textTags.InitTag = TheTags.TagName".
-                sSqlCommand = "Update " + sTextTableName + " INNER JOIN (" + sTable + " INNER JOIN " + sTable + " " + sTableCopy + " ON " + sTableField + " = " + sCopyTableIDField + ")  ON " + sTxtTableIDField + " = " + sTableIDField + " SET " + sTxtTableField + " = " + sCopyTableNameNameField;
+                sSqlCommand = "Update " + sTextTableName + " INNER JOIN (" + sTableName + " INNER JOIN " + sTableName + " " + sTableCopy + " ON " + sTableField + " = " + sCopyTableIDField + ")  ON " + sTxtTableIDField + " = " + sTableIDField + " SET " + sTxtTableField + " = " + sCopyTableNameNameField;
             }
             catch (Exception ex)
             {
@@ -1986,7 +1983,6 @@ namespace ExportPreV11Project
         public static string CmdUnitsI2S(string sTableName, string sUTFldName, string sUFldName, string sLinkField)
         {
             string sErr = "";
-            string sTableName_ = "";
             string sTextTableName = "";
             string sField_UT = "";
             string sField_UID = "";
@@ -1996,10 +1992,9 @@ namespace ExportPreV11Project
 
             try
             {
-                sTableName_ = sTableName;
-                sTextTableName = "text" + sTableName_;
-                sField_UT = sTableName_ + "." + sUTFldName;
-                sField_UID = sTableName_ + "." + sUFldName;
+                sTextTableName = "text" + sTableName;
+                sField_UT = sTableName + "." + sUTFldName;
+                sField_UID = sTableName + "." + sUFldName;
                 sFieldText = sTextTableName + "." + sUFldName;
                 sLinkID = "." + sLinkField;
 
@@ -2007,7 +2002,7 @@ namespace ExportPreV11Project
                 // unique within a units type. Example for Tags/SourceUnits: "Tags.UnitType =
                 // Units.TypeID AND Tags.SourceUnits = Units.UID". The text field then receives
                 // Units.Name.
-                sCommand = "Update " + sTextTableName + " INNER JOIN (" + sTableName_ + " INNER JOIN Units ON " + sField_UT + " = Units.TypeID AND " + sField_UID + " = Units.UID) ON " + sTableName_ + sLinkID + " = " + sTextTableName + sLinkID + " SET " + sFieldText + " =  Units.Name";
+                sCommand = "Update " + sTextTableName + " INNER JOIN (" + sTableName + " INNER JOIN Units ON " + sField_UT + " = Units.TypeID AND " + sField_UID + " = Units.UID) ON " + sTableName + sLinkID + " = " + sTextTableName + sLinkID + " SET " + sFieldText + " =  Units.Name";
             }
             catch (Exception ex)
             {
