@@ -814,7 +814,7 @@ namespace ExportPreV11Project
         public static string UpdatePlotScale(out List<string> lstCommand)
         {
             string sErr = "";
-            lstCommand = new List<string>();;
+            lstCommand = new List<string>();
 
             try
             {
@@ -1394,7 +1394,7 @@ namespace ExportPreV11Project
                                     {
                                         if ("TestValue".Equals(arrFld[idx], StringComparison.InvariantCultureIgnoreCase) || "ManualInputValue".Equals(arrFld[idx], StringComparison.InvariantCultureIgnoreCase))
                                         {
-                                            arrDType[idx] = ("Text");
+                                            arrDType[idx] = "Text";
                                         }
                                     }
                                 }
@@ -1594,12 +1594,9 @@ namespace ExportPreV11Project
                     {
                         lstFlds.RemoveAll(item => item == null);
                     }
-                    arrFld = null;
-                    arrFld = new string[iFlds];
                     arrFld = lstFlds.ToArray();
 
                     lstFlds = arrDType.ToList();
-                    arrDType = new string[iFlds];
                     arrDType = lstFlds.ToArray();
                 }
 
