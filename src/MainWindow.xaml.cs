@@ -2127,36 +2127,36 @@ namespace ExportPreV11Project
             string sErr = "";
             string sFld;
             string sARFldName;
-            List<string> lstStuff = null;
+            List<string> lstAssignments = null;
             Dictionary<string, string> dicExFld;
             short iDataTypeID;
             string sCommand;
 
             try
             {
-                string sTableName2 = sTableName.ToUpper();
+                string sTableKey = sTableName.ToUpper();
                 string sTextTable = "text" + sTableName;
                 // Table keys are compared in upper case, so the caller's casing of the table name
                 // does not matter.
-                if (!AOLSystemHelper.dicAOLTableInfo.ContainsKey(sTableName2))
+                if (!AOLSystemHelper.dicAOLTableInfo.ContainsKey(sTableKey))
                 {
                     sErr = string.Format(AOLLocalization.Properties.Resources.UnknownTableNameEncountered, sTableName);
                     goto DoneWithSub;
                 }
 
-                AOLTableInfo theInfo = AOLSystemHelper.dicAOLTableInfo[sTableName2];
+                AOLTableInfo theInfo = AOLSystemHelper.dicAOLTableInfo[sTableKey];
                 // Fields listed as excluded for this table are skipped, even when they are
                 // numeric.
-                if (AOLSystemHelper.m_dicExcludedFieldsForToTextTableDuringExport.ContainsKey(sTableName2))
+                if (AOLSystemHelper.m_dicExcludedFieldsForToTextTableDuringExport.ContainsKey(sTableKey))
                 {
-                    dicExFld = AOLSystemHelper.m_dicExcludedFieldsForToTextTableDuringExport[sTableName2];
+                    dicExFld = AOLSystemHelper.m_dicExcludedFieldsForToTextTableDuringExport[sTableKey];
                 }
                 else
                 {
                     dicExFld = null;
                 }
 
-                lstStuff = new List<string>();
+                lstAssignments = new List<string>();
                 for (int idx = 0; idx < arrAvailable.Length; idx++)
                 {
                     sFld = arrAvailable[idx];
@@ -2177,14 +2177,14 @@ namespace ExportPreV11Project
                             // Only fields typed as integer or double get a Str() conversion. Str()
                             // in Jet SQL formats with a period as the decimal sign and adds a
                             // leading space to non-negative numbers, so 2.5 becomes " 2.5".
-                            lstStuff.Add(sTextTable + "." + sFld + "=Str(" + sTableName + "." + sFld + ")");
+                            lstAssignments.Add(sTextTable + "." + sFld + "=Str(" + sTableName + "." + sFld + ")");
                         }
                     }
                 }
 
                 // When no numeric fields are left after exclusions, no command is added for this
                 // table. An empty SET clause would not be valid SQL.
-                if (lstStuff.Count == 0)
+                if (lstAssignments.Count == 0)
                 {
                     goto DoneWithSub;
                 }
@@ -2193,7 +2193,7 @@ namespace ExportPreV11Project
                 // Tags ON Tags.TID = textTags.TID SET textTags.HiLimit=Str(Tags.HiLimit),
                 // textTags.LoLimit=Str(Tags.LoLimit)". Any WHERE clause is appended after the SET
                 // list, as Jet expects.
-                sCommand = "Update " + sTextTable + " INNER JOIN " + sTableName + " ON " + sTableName + "." + sIDFieldName + " = " + sTextTable + "." + sIDFieldName + " SET " + string.Join(", ", lstStuff);
+                sCommand = "Update " + sTextTable + " INNER JOIN " + sTableName + " ON " + sTableName + "." + sIDFieldName + " = " + sTextTable + "." + sIDFieldName + " SET " + string.Join(", ", lstAssignments);
                 if (sWhere != "")
                 {
                     sCommand += " " + sWhere;
